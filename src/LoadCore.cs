@@ -1,0 +1,16 @@
+using UnityEngine;
+
+// class LoadCore
+public class LoadCore : MonoBehaviour {
+
+	/// <summary>
+	/// Empty Start and Update; the component adds no behaviour.
+	/// </summary>
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}
