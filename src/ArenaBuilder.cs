@@ -2,7 +2,7 @@ using UnityEngine;
 
 public enum Faction
 {
-    Snake,
+    Player,
     Enemy
 }
 
