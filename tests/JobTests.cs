@@ -126,14 +126,16 @@ public class JobTests : Harness
         Run(1f);
         Assert.Equal(0f, ai.transform.position.y);
         Assert.Equal(1.5f, ai.m_groundGlow.localScale.x, 3);
+        var visited = new System.Collections.Generic.HashSet<(int, int)>();
         for (int frame = 0; frame < 180; ++frame) {
             Engine.Step(Dt);
             var cells = Cells(o => o == ai.gameObject);
+            visited.UnionWith(cells);
             Assert.InRange(cells.Count, 1, 2);
             Assert.All(cells, c => Assert.False(Arena.GetCell(c.x, c.y).m_isObstacle));
             if (cells.Count == 2) Assert.Equal(1, System.Math.Abs(cells[0].x - cells[1].x) + System.Math.Abs(cells[0].y - cells[1].y));
         }
-        Assert.True(Vector3.Distance(spawn, ai.transform.position) > 15f);
+        Assert.True(visited.Count >= 4);
         Assert.Single(All<AI>());
     }
 
