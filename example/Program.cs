@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -55,6 +56,15 @@ public static class Program
                 GameObject button = GameObject.Find(words[1]);
                 if (button == null || !s_buttons.ContainsKey(words[1])) throw new ArgumentException("no such button");
                 s_buttons[words[1]](button.GetComponent<UIButtons>());
+                break;
+            case "gizmos":
+                Engine.DrawGizmos();
+                StringBuilder counts = new StringBuilder("gizmos");
+                foreach (var group in Gizmos.drawn.GroupBy(d => string.Format(CultureInfo.InvariantCulture, "{0}({1},{2},{3})",
+                    d.shape, d.color.r, d.color.g, d.color.b))) {
+                    counts.Append(" " + group.Key + "=" + group.Count());
+                }
+                Console.WriteLine(counts);
                 break;
             case "map":
                 Console.Write(Map());

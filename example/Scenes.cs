@@ -118,8 +118,8 @@ public static class Scenes
         GameObject message = Make("Message", hud.gameObject);
         message.AddComponent<DisableOnAwake>();
         hud.m_popupMessagePlayer = message.AddComponent<PlayableDirector>();
-        hud.m_getReadyTimeline = new PlayableAsset { name = "GetReady" };
-        hud.m_gameOverTimeline = new PlayableAsset { name = "GameOver" };
+        hud.m_getReadyTimeline = new PlayableAsset { name = "GetReady", duration = 2 };
+        hud.m_gameOverTimeline = new PlayableAsset { name = "GameOver", duration = 3 };
 
         GameObject cameraObject = Make("GameCamera");
         cameraObject.AddComponent<Camera>().fieldOfView = 60f;

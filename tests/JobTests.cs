@@ -64,6 +64,8 @@ public class JobTests : Harness
         Engine.Step(Dt);
         Assert.Equal("GetReady", HUD.Instance.m_popupMessagePlayer.playing.name);
         Assert.Equal("Gameplay", AudioController.Instance.m_mixer.current.name);
+        Run(2f);
+        Assert.Null(HUD.Instance.m_popupMessagePlayer.playing);
     }
 
     [Fact]
@@ -313,7 +315,7 @@ public class JobTests : Harness
     }
 
     [Fact]
-    public void ArenaBakesObstaclesFromTheCollidersAndDrawsItsGizmos() {
+    public void ArenaBakesObstaclesFromTheCollidersAndGizmosDrawItAndAnEnemysPath() {
         StartGame();
         foreach (var (x, y) in new[] { (0, 0), (39, 20), (20, 39), (0, 20), (8, 28), (9, 29), (28, 19), (29, 22) }) {
             Assert.True(Arena.GetCell(x, y).m_isObstacle);
@@ -322,14 +324,20 @@ public class JobTests : Harness
             Assert.False(Arena.GetCell(x, y).m_isObstacle);
         }
         Assert.False(Arena.ColliderRoot.activeSelf);
-        Gizmos.drawn.Clear();
-        Arena.OnDrawGizmos();
+        Run(1.2f);
+        Engine.DrawGizmos();
         Assert.Equal(82, Gizmos.drawn.Count(d => d.shape == "line"));
         var grey = Gizmos.drawn.Where(d => d.shape == "sphere" && d.color.Equals(Color.grey)).ToList();
         var red = Gizmos.drawn.Where(d => d.shape == "sphere" && d.color.Equals(Color.red)).ToList();
         Assert.Equal(4 * 39 + 16, grey.Count);
         Assert.All(grey, d => Assert.True(Arena.GetCell((int)d.from.x, (int)d.from.z).m_isObstacle));
-        Assert.Equal(Cells(o => true).Count, red.Count);
+        Assert.Equal(Cells(o => true).Count + 1, red.Count);
+        // The walking enemy's path: cyan spheres from next to the cell it steps into, one cell apart.
+        var path = Gizmos.drawn.Where(d => d.color.Equals(new Color(0f, 1f, 1f))).Select(d => d.from).ToList();
+        Assert.NotEmpty(path);
+        var enemy = Cells(o => o.GetComponent<AI>() != null);
+        Assert.Contains(enemy, c => Vector3.Distance(Centre(c.x, c.y), path[0]) == 1f);
+        for (int i = 1; i < path.Count; ++i) Assert.Equal(1f, Vector3.Distance(path[i - 1], path[i]));
     }
 
     [Fact]

@@ -142,16 +142,25 @@ namespace TMPro
 
 namespace UnityEngine.Playables
 {
-    public class PlayableAsset : Object { }
+    public class PlayableAsset : Object
+    {
+        /// <summary>How long it plays, in seconds.</summary>
+        public double duration;
+    }
 
     public class PlayableDirector : Component
     {
         public PlayableAsset playableAsset;
+        PlayableAsset m_played;
+        double m_playedAt;
 
-        /// <summary>What Play last started.</summary>
-        public PlayableAsset playing;
+        /// <summary>What Play last started, until its duration has passed; else null.</summary>
+        public PlayableAsset playing => m_played != null && Time.s_time + 1e-6 < m_playedAt + m_played.duration ? m_played : null;
 
-        public void Play() { playing = playableAsset; }
+        public void Play() {
+            m_played = playableAsset;
+            m_playedAt = Time.s_time;
+        }
     }
 }
 

@@ -279,6 +279,12 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        /// <summary>Draws the gizmos as the editor's scene view does: OnDrawGizmos to each awake, active behaviour.</summary>
+        public static void DrawGizmos() {
+            Gizmos.drawn.Clear();
+            SendToActive("OnDrawGizmos", false);
+        }
+
         static void SendToActive(string message, bool startFirst) {
             foreach (GameObject go in s_objects.ToArray()) {
                 foreach (Component c in go.m_components.ToArray()) {
