@@ -267,14 +267,14 @@ public class AI : MonoBehaviour
             {
                 m_gun.SetActive(false);
             }
+            GameManager.Instance.AddScore(m_scoreValue, transform.position); 
+            // The unit stays, in its dead state if it has one, for unspawnTimer seconds; the
+            // engine sound stops at once.
+            Destroy(this.gameObject, unspawnTimer);
+            Destroy(m_engineAudioObject);
             if (m_deadStuff != null)
             {
-                GameManager.Instance.AddScore(m_scoreValue, transform.position); 
                 m_deadStuff.SetActive(true);
-                // The unit stays visible in its dead state for unspawnTimer seconds; the engine
-                // sound stops at once.
-                Destroy(this.gameObject, unspawnTimer);
-                Destroy(m_engineAudioObject);
                 AudioController.Instance.Play(m_deathAudio, m_deadStuff.transform);
             }
             if (m_aliveStuff != null)

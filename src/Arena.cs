@@ -101,7 +101,7 @@ public class Arena : MonoBehaviour
 
     public ArenaCell GetCell(int x, int y)
     {
-        if(x < 0 || y < 0 || x >= Width || y >= Width)
+        if(x < 0 || y < 0 || x >= Width || y >= Height)
         {
             return m_outOfBoundsCell;
         }
@@ -110,7 +110,7 @@ public class Arena : MonoBehaviour
 
     public void WriteSnakeDirection(int x, int y, SnakeDir dir)
     {
-        if( x < 0 || y < 0 || x >= Width || y >= Width)
+        if( x < 0 || y < 0 || x >= Width || y >= Height)
         {
             return;
         }
@@ -120,7 +120,7 @@ public class Arena : MonoBehaviour
 
     public void SetOccupiedBy(int x, int y, GameObject obj)
     {
-        if (x < 0 || y < 0 || x >= Width || y >= Width)
+        if (x < 0 || y < 0 || x >= Width || y >= Height)
         {
             return;
         }
@@ -130,7 +130,7 @@ public class Arena : MonoBehaviour
     public bool IsOccupied(int x, int y)
     {
         // Off-grid cells report free here; the pathfinder checks bounds separately.
-        if (x < 0 || y < 0 || x >= Width || y >= Width)
+        if (x < 0 || y < 0 || x >= Width || y >= Height)
         {
             return false;
         }
@@ -148,7 +148,7 @@ public class Arena : MonoBehaviour
 
     public void ClearOccupiedBy(int x, int y, GameObject obj)
     {
-        if (x < 0 || y < 0 || x >= Width || y >= Width)
+        if (x < 0 || y < 0 || x >= Width || y >= Height)
         {
             return;
         }
@@ -179,10 +179,10 @@ public class Arena : MonoBehaviour
         {
             // Integer Random.Range excludes its maximum, so candidates run from pick − 10 to pick
             // + 9 on each axis. The loop repeats until it finds an in-grid cell that is neither
-            // obstacle nor occupied.
+            // obstacle nor occupied, or falls back to cell (1, 1) after 100 tries.
             tx = Random.Range(pickX - range, pickX + range);
             ty = Random.Range(pickY - range, pickY + range);
-            cont = tx >= 0 && ty >= 0 && tx < Width && ty < Width;
+            cont = tx >= 0 && ty >= 0 && tx < Width && ty < Height;
             if (cont)
             {
                 if (m_arenaCells[(tx * Height) + ty].m_isObstacle)
@@ -195,6 +195,7 @@ public class Arena : MonoBehaviour
                 }
             }
 
+            ++rangeModifier;
             if(rangeModifier > 100)
             {
                 cont = true;
@@ -215,7 +216,8 @@ public class Arena : MonoBehaviour
             tx = Random.Range(0, GameManager.Instance.m_Arena.Width);
             ty = Random.Range(0, GameManager.Instance.m_Arena.Height);
             // A spawn cell must be free, not an obstacle, and have its centre more than 10 units
-            // from the snake head. The loop repeats until one is found.
+            // from the snake head. The loop repeats until one is found, or falls back to cell
+            // (1, 1) after 100 tries.
             cont = (new Vector3(tx + 0.5f, 0.0f, ty + 0.5f) - headPosWS).magnitude > 10.0f;
             if (m_arenaCells[(tx * Height) + ty].m_isObstacle)
             {
@@ -226,6 +228,7 @@ public class Arena : MonoBehaviour
                 cont = false;
             }
 
+            ++rangeModifier;
             if (rangeModifier > 100)
             {
                 cont = true;

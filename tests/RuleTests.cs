@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,25 @@ public class RuleTests : Harness
         Assert.True(At(14, 14) == null);
         Assert.False(Arena.IsOccupied(14, 14));
         Assert.True(Arena.IsOccupied(0, 14));
+        // With no free cell, a power-up and an enemy fall back to cell (1, 1) instead of searching forever.
+        for (int x = 0; x < Arena.Width; ++x) {
+            for (int y = 0; y < Arena.Height; ++y) Arena.SetOccupiedBy(x, y, a);
+        }
+        int tx = 0, ty = 0;
+        Assert.True(Task.Run(() => Arena.SelectPowerUpLocation(Centre(20, 20), out tx, out ty)).Wait(2000));
+        Assert.Equal((1, 1), (tx, ty));
+        tx = ty = 0;
+        Assert.True(Task.Run(() => Arena.SelectEnemySpawnLocation(out tx, out ty)).Wait(2000));
+        Assert.Equal((1, 1), (tx, ty));
+        // An arena lower than it is wide: y = 3 is off its grid.
+        GameObject narrowObject = new GameObject("Narrow");
+        narrowObject.SetActive(false);
+        Arena narrow = narrowObject.AddComponent<Arena>();
+        narrow.Width = 4;
+        narrow.Height = 3;
+        narrowObject.SetActive(true);
+        Assert.True(narrow.GetCell(3, 2).m_cellCentrePosWS == new Vector3(3.5f, 0f, 2.5f));
+        Assert.True(narrow.GetCell(0, 3).m_isObstacle);
     }
 
     [Fact]
