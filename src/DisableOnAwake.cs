@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// class DisableOnAwake
 public class DisableOnAwake : MonoBehaviour {
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-// class GameCamera
 public class GameCamera : MonoBehaviour {
 
     public GameCamera.CamParams m_paramsGame;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-// class GameManager
 public class GameManager : MonoBehaviour {
 
 	/// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// class GameplaySetup
 public class GameplaySetup : MonoBehaviour {
 
     public Snake m_SnakePrefab;

@@ -1,6 +1,5 @@
 using UnityEngine.SceneManagement;
 
-// class Global
 public class Global {
 
 	public static void BeginGame() {

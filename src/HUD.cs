@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 using TMPro;
 
-// class HUD
 public class HUD : MonoBehaviour {
 
     public TextMeshProUGUI m_scoreText;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// class LoadCore
 public class LoadCore : MonoBehaviour {
 
 	/// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// class PowerUp
 public class PowerUp : MonoBehaviour {
 	
 	public Transform m_floorGlow;

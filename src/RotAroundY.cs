@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// class RotAroundY
 public class RotAroundY : MonoBehaviour {
 
 	/// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using TMPro;
 
-// class ScorePopup
 public class ScorePopup : MonoBehaviour {
 
 	public TextMeshPro m_text;
