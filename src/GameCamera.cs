@@ -56,18 +56,17 @@ public class GameCamera : MonoBehaviour {
         if(!GameManager.Instance.IsPlayerAlive)
             this.m_deathTimer = Mathf.Min(1f, this.m_deathTimer + Time.deltaTime);
 
-        // Despite the name, this is the intro weight: 1 while the intro timer is 2 or more,
-        // falling to 0 as it runs out. At 1.0 seconds left it is 0.5.
-        float deathLerp = Mathf.Clamp01(this.m_introTimer / 2f);
-        // Despite the name, this is the death weight, rising from 0 to 1 over the first second
-        // after the player dies.
-        float introLerp = Mathf.Clamp01(this.m_deathTimer);
+        // The intro weight is 1 while the intro timer is 2 or more, falling to 0 as it runs out.
+        // At 1.0 seconds left it is 0.5.
+        float introLerp = Mathf.Clamp01(this.m_introTimer / 2f);
+        // The death weight rises from 0 to 1 over the first second after the player dies.
+        float deathLerp = Mathf.Clamp01(this.m_deathTimer);
 
         // calc
-        this.m_params.Lerp(this.m_paramsGame, this.m_paramsIntro, deathLerp);
+        this.m_params.Lerp(this.m_paramsGame, this.m_paramsIntro, introLerp);
         // Second blend reads from m_params itself, so the game/intro mix must be computed first
         // and then pulled toward the death pose.
-        this.m_params.Lerp(this.m_params, this.m_paramsDeath, introLerp);
+        this.m_params.Lerp(this.m_params, this.m_paramsDeath, deathLerp);
 
         Vector3 dirTarget = this.m_targetObj.forward;
         // On a cut the direction snaps to the target's facing instead of easing, so the first
