@@ -19,12 +19,12 @@ public class Arena : MonoBehaviour
         // The outer loop runs over world x and the inner over world z. Cell (x, y) is at index x ×
         // Height + y with centre (x + 0.5, 0, y + 0.5): in a 40-high grid, cell (3, 7) is index
         // 127 with centre (3.5, 0, 7.5).
-        for(int y = 0; y < Width; ++y)
+        for(int x = 0; x < Width; ++x)
         {
-            for(int x = 0; x < Height; ++x)
+            for(int y = 0; y < Height; ++y)
             {
                 ArenaCell cell = new ArenaCell();
-                cell.m_cellCentrePosWS = new Vector3((float)y + 0.5f, 0.0f, (float)x + 0.5f);
+                cell.m_cellCentrePosWS = new Vector3(x + 0.5f, 0.0f, y + 0.5f);
                 m_arenaCells.Add(cell);
             }
         }
@@ -40,14 +40,14 @@ public class Arena : MonoBehaviour
             ColliderRoot.SetActive(true);
         }
         int layerMask = 1 << LayerMask.NameToLayer("Collision");
-        for (int y = 0; y < Width; ++y)
+        for (int x = 0; x < Width; ++x)
         {
-            for (int x = 0; x < Height; ++x)
+            for (int y = 0; y < Height; ++y)
             {
-                ArenaCell cell = m_arenaCells[(y * Height) +  x];
+                ArenaCell cell = m_arenaCells[(x * Height) + y];
                 // Casts down 100 units from 50 above each cell centre, so any Collision-layer
                 // geometry between heights 50 and -50 marks an obstacle.
-                Vector3 origin = new Vector3((float)y + 0.5f, 0.0f,(float)x + 0.5f) + (Vector3.up * 50.0f);
+                Vector3 origin = new Vector3(x + 0.5f, 0.0f, y + 0.5f) + (Vector3.up * 50.0f);
                 Ray ray = new Ray(origin, -Vector3.up);
                 if(Physics.Raycast(ray, 100f, layerMask))
                 {
@@ -66,16 +66,14 @@ public class Arena : MonoBehaviour
         Gizmos.color = new Color(0.0f, 0.0f, 1.0f, 0.2f);
         for(int i = 0; i <= Width; ++i)
         {
-            float f = (float)i;
-            Vector3 start = new Vector3(f, 0.0f, 0.0f);
-            Vector3 end = new Vector3(f, 0.0f, (float)Height);
+            Vector3 start = new Vector3(i, 0.0f, 0.0f);
+            Vector3 end = new Vector3(i, 0.0f, Height);
             Gizmos.DrawLine(start, end);
         }
         for(int i = 0; i <= Height; ++i)
         {
-            float f = (float)i;
-            Vector3 start = new Vector3(0.0f, 0.0f, f);
-            Vector3 end = new Vector3((float)Width, 0.0f, f);
+            Vector3 start = new Vector3(0.0f, 0.0f, i);
+            Vector3 end = new Vector3(Width, 0.0f, i);
             Gizmos.DrawLine(start, end);
         }
 
