@@ -203,7 +203,7 @@ public class AI : MonoBehaviour
         bool status = path.Search(start, end);
         if(status)
         {
-            int cost = path.FillPath(out m_targetCellList);
+            path.FillPath(out m_targetCellList);
             // The path begins with the cell the unit already stands on.
             m_targetCellList.RemoveAt(0);
             SetNextTarget();

@@ -242,9 +242,9 @@ public class Snake : MonoBehaviour
         // rotate our aimDirection by a random number of degrees
         // between -2.5deg and 2.5deg. that'll make it inaccurate.
 
-        Quaternion Fire = Quaternion.Euler(0.0f, UnityEngine.Random.Range(-2.5f, 2.5f), 0.0f);
+        Quaternion inaccuracy = Quaternion.Euler(0.0f, UnityEngine.Random.Range(-2.5f, 2.5f), 0.0f);
 
-        gunAimDirection = Fire * gunAimDirection;
+        gunAimDirection = inaccuracy * gunAimDirection;
 
 
         newBullet.Init(headPosition, gunAimDirection);
