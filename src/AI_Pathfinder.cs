@@ -88,7 +88,7 @@ public class AI_Pathfinder
     {
         for (int i = 4; i < 8; ++i)
         {
-            int cost = (i < 4) ? 1 : 1;
+            int cost = 1;
             AI_Pathfinder.SCell cell = node.pos.Addition(ref neighbours[i]);
             // The end check comes before the bounds and occupancy checks, so a blocked end cell
             // still counts as reached. The end is never listed; the node just expanded is the last
